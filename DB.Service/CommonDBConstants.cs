@@ -1,0 +1,9 @@
+namespace Pritatro.CommonCPS.Server.CommonDBConstants
+{
+    public enum PACType
+    {
+        Protection,
+        Automation,
+        Control
+    }
+}
