@@ -21,6 +21,12 @@ namespace DB.DataAdapter
             curPac = pacType;
         }
 
+        public override object VisitReference(DBNode node, object context)
+        {
+            FindRefRecord(node, (node as Reference).RefSetName, node.ChildNodesList.Select(r => (r as Record).UUID).ToList());
+            return null;
+        }
+
         private void FindRefRecord(DBNode node, string refSetName, List<string> lstUUID)
         {
             if (!cache.Keys.Contains(refSetName))
