@@ -140,12 +140,11 @@ namespace DB.DataAdapter
             var result = new Dictionary<string, object>();
             var configLst = new List<string>() { configUUID };
             var configNode = RetriveOneSetRecords("Configs", configLst, false);
-            // The parent UUID carries over from one key to the next and is not reset to
-            // configUUID, so later paths start below the previous path's last record.
-            var curUpUuid = configUUID;
 
             foreach (var keyFields in virtualFields)
             {
+                // Each path starts under the configuration.
+                var curUpUuid = configUUID;
                 // Split removes the separator, so no part equals "/"; an empty part comes from a
                 // leading, trailing or doubled slash, e.g. "A//B" gives "A", "", "B".
                 var currentHireachy = keyFields.Key.Split('/');

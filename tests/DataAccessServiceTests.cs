@@ -132,8 +132,10 @@ namespace DB.DataAdapter.Tests
         public void GetConfigurationFieldesValueFollowsThePath()
         {
             var service = Open();
-            var path = new Dictionary<string, List<string>> { { "Devices/Ports", new List<string> { "Speed" } } };
-            Assert.Equal("9600", service.GetConfigurationFieldesValue(path, "c1")["Speed"]);
+            var path = new Dictionary<string, List<string>> { { "Devices/Ports", new List<string> { "Speed" } }, { "Devices", new List<string> { "Address" } } };
+            var values = service.GetConfigurationFieldesValue(path, "c1");
+            Assert.Equal("9600", values["Speed"]);
+            Assert.Equal("10", values["Address"]);
             path["Devices/Ports"].Add("Parity");
             Assert.Throws<Exception>(() => service.GetConfigurationFieldesValue(path, "c1"));
         }
