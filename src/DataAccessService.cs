@@ -145,9 +145,8 @@ namespace DB.DataAdapter
             {
                 // Each path starts under the configuration.
                 var curUpUuid = configUUID;
-                // Split removes the separator, so no part equals "/"; an empty part comes from a
-                // leading, trailing or doubled slash, e.g. "A//B" gives "A", "", "B".
-                var currentHireachy = keyFields.Key.Split('/');
+                // Empty parts, from a leading, trailing or doubled slash, are dropped.
+                var currentHireachy = keyFields.Key.Split('/', StringSplitOptions.RemoveEmptyEntries);
                 foreach (string setName in currentHireachy)
                 {
                     if (setName != "/")
