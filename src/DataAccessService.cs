@@ -169,7 +169,7 @@ namespace DB.DataAdapter
                     }
                     // A field name repeated across keys throws ArgumentException from
                     // Dictionary.Add.
-                    result.Add(field, (fieldNode as Pritatro.CommonCPS.Server.EntityModel.Field).Value);
+                    result.Add(field, (fieldNode as Field).Value);
                 }
             }
 
